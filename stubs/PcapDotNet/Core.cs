@@ -163,7 +163,7 @@ namespace PcapDotNet.Core
             {
                 PacketCapture capture;
                 status = device.GetNextPacket(out capture);
-                if (status == GetPacketStatus.PacketRead)
+                if (status == GetPacketStatus.PacketRead && !breakRequested)
                 {
                     received++;
                     callback(new Packet(capture.Data.ToArray()));

@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using MK500IODevices;
+using PcapDotNet.Core;
+using PcapDotNet.Packets.Ethernet;
+using Xunit;
+
+namespace MK500.Tests
+{
+    /// <summary>Jobs 1-5 against the stand-in CPUs of stubs/cpu-network.sh, through PcapHandler.</summary>
+    public class DiscoveryTests : IDisposable
+    {
+        const string pcIp = "169.254.10.1";
+        const string cpu503 = "02:00:00:00:05:03169.254.10.3";
+        const string cpu502 = "02:00:00:00:05:02169.254.10.2";
+        const string cpu501Ip = "169.254.10.11";
+        const string cpu501 = "02:00:00:00:05:01" + cpu501Ip;
+
+        ComboBox combo = new ComboBox();
+        PcapHandler handler;
+        BlockingCollection<string> found = new BlockingCollection<string>();
+        BlockingCollection<string> answers = new BlockingCollection<string>();
+
+        public DiscoveryTests()
+        {
+            handler = new PcapHandler(new Form(), combo);
+            handler.onNewActiveCPU501Detected += (s, key) => found.Add(key);
+            handler.onCPU501AnswerReceived += (s, key) => answers.Add(key);
+        }
+
+        public void Dispose()
+        {
+            handler.stopLLDPListener();
+            handler.stopACPListener();
+            handler.stopUDPListener();
+        }
+
+        static object Property(object item, string name)
+        {
+            return item.GetType().GetProperty(name).GetValue(item);
+        }
+
+        void Listen(bool lldp)
+        {
+            object item = combo.Items.Cast<object>().First(i => (string)Property(i, "Text") == pcIp);
+            Assert.True(handler.initPacketDevice((int)Property(item, "Value"), pcIp));
+            handler.startACPListener();
+            handler.startUDPListener();
+            Thread.Sleep(300);
+            if (lldp)
+                handler.startLLDPListener();
+        }
+
+        string[] Take(BlockingCollection<string> events, int count, int ms = 10000)
+        {
+            string key;
+            return Enumerable.Range(0, count).Select(i => events.TryTake(out key, ms) ? key : null).ToArray();
+        }
+
+        [Fact]
+        public void AdapterComboHoldsEachAddressWithDeviceIndex()
+        {
+            var items = combo.Items.Cast<object>().Select(i => Property(i, "Text") + "@" + Property(i, "Value")).ToList();
+            int bridge = LivePacketDevice.AllLocalMachine.Select(d => d.Name).ToList().IndexOf("mk500br");
+
+            Assert.Contains(pcIp + "@" + bridge, items);
+            Assert.Contains("127.0.0.1@" + LivePacketDevice.AllLocalMachine.Select(d => d.Name).ToList().IndexOf("lo"), items);
+        }
+
+        [Fact]
+        public void LldpFindsBothCpusThatSendIt()
+        {
+            Listen(true);
+
+            Assert.Equal(new[] { cpu502, cpu503 }, Take(found, 2).OrderBy(k => k));
+            Assert.Equal("CPU503", handler.getCPU(cpu503).getCPUTypeName());
+            Assert.Equal("Res502", handler.getCPU(cpu502).idData[CPU50x_LLDPDevice.idDataResourseNameIndex]);
+            Assert.True(handler.getCPU(cpu503).isDeviceSupportsPowerlink());
+            Assert.Null(handler.getCPU(cpu501));
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void FindsCpuByAddressAndCommandsIt(bool udp)
+        {
+            Listen(false);
+            handler.sendBroadcastMessage(new MacAddress("FF:FF:FF:FF:FF:FF"), cpu501Ip, udp);
+
+            Assert.Equal(new[] { cpu501 }, Take(found, 1));
+            CPU50x_LLDPDevice cpu = handler.getCPU(cpu501);
+            Assert.Equal(udp, cpu.useUdp);
+            Assert.Equal("5013", cpu.getSerialNumber());
+
+            string command = "set specials;" + new string('x', 300);
+            handler.sendEncryptedMessage(cpu, command);
+            Assert.Equal(new[] { cpu501, null }, Take(answers, 2, 2000));
+            Assert.Equal("set specials", cpu.responseCode);
+            Assert.Equal(new[] { "ok" }, cpu.responseArgs);
+        }
+
+        [Fact]
+        public void NothingArrivesAfterStop()
+        {
+            Listen(true);
+            Take(found, 2);
+            CPU50x_LLDPDevice cpu = handler.getCPU(cpu503);
+            handler.sendEncryptedMessage(cpu, "get ntp");
+            Assert.Equal(new[] { cpu503 }, Take(answers, 1));
+            Assert.Equal("get ntp", cpu.responseCode);
+
+            handler.stopLLDPListener();
+            handler.stopACPListener();
+            handler.stopUDPListener();
+            handler.sendEncryptedMessage(cpu, "get exts");
+            handler.sendBroadcastMessage(new MacAddress("FF:FF:FF:FF:FF:FF"), cpu501Ip, true);
+            Assert.Equal(new string[] { null, null }, Take(answers, 1, 2000).Concat(Take(found, 1, 1)));
+            Assert.Equal("get ntp", cpu.responseCode);
+        }
+    }
+}
