@@ -6,9 +6,9 @@ using PcapDotNet.Packets.Ip;
 
 namespace PcapDotNet.Packets.Ip
 {
+    /// <summary>The IP protocol number; src/ casts the numbers it sends.</summary>
     public enum IpV4Protocol : byte
     {
-        Udp = 17
     }
 }
 
