@@ -33,8 +33,11 @@ namespace MK500Example
 
             pcap = new PcapHandler(this, adapterCombo);
             pcap.onNewActiveCPU501Detected += (s, key) => BeginInvoke((Action)(() => cpuList.Items.Add(pcap.getCPU(key).createTableItem())));
-            pcap.onCPU501AnswerReceived += (s, key) => BeginInvoke((Action)(() =>
-                Log(pcap.getCPU(key).getCPUTypeName() + ": " + pcap.getCPU(key).responseCode + " | " + string.Join(";", pcap.getCPU(key).responseArgs))));
+            pcap.onCPU501AnswerReceived += (s, key) =>
+            {
+                CPU50x_LLDPDevice cpu = pcap.getCPU(key);
+                BeginInvoke((Action)(() => Log(cpu.getCPUTypeName() + ": " + cpu.responseCode + " | " + string.Join(";", cpu.responseArgs))));
+            };
 
             adapterCombo.SelectedIndexChanged += (s, e) => Listen();
             cpuList.SelectedIndexChanged += (s, e) => routeButton.Enabled = SelectedCPU() != null && SelectedCPU().isStaticRoutesEnabled();

@@ -49,7 +49,7 @@ namespace MK500.Tests
             Assert.True(handler.initPacketDevice((int)Property(item, "Value"), pcIp));
             handler.startACPListener();
             handler.startUDPListener();
-            Thread.Sleep(300);
+            Thread.Sleep(300);    // ACP listens before the first LLDP frame's handshake is answered
             if (lldp)
                 handler.startLLDPListener();
         }
