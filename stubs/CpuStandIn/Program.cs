@@ -79,12 +79,13 @@ namespace CpuStandIn
             new Thread(ServeUdp) { IsBackground = true }.Start();
             Console.WriteLine("ready: {0} {1} {2}", args["name"], mac, ip);
 
+            Packet lldp = new PacketBuilder(
+                new EthernetLayer { Source = mac, Destination = new MacAddress("01:80:C2:00:00:0E"), EtherType = EthernetType.Lldp },
+                new PayloadLayer { Data = new Datagram(Lldp(macBytes, vendorHex, revisionHex)) }).Build(DateTime.Now);
             while (true)
             {
                 if (args["lldp"] != "0")
-                    Send(new PacketBuilder(
-                        new EthernetLayer { Source = mac, Destination = new MacAddress("01:80:C2:00:00:0E"), EtherType = EthernetType.Lldp },
-                        new PayloadLayer { Data = new Datagram(Lldp(macBytes, vendorHex, revisionHex)) }).Build(DateTime.Now));
+                    Send(lldp);
                 Thread.Sleep(1000);
             }
         }
