@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
 using LinkLayers = PacketDotNet.LinkLayers;
 using PcapDotNet.Packets;
 using PcapDotNet.Packets.IpV4;
@@ -153,7 +154,7 @@ namespace PcapDotNet.Core
 
         /// <summary>
         /// Hands each packet to the callback until count packets came (0: no limit) or Break() is
-        /// called; a Break() before the loop starts ends it at once, as pcap_breakloop does.
+        /// called; Break() ends it at once, before the loop starts or while it waits for a packet.
         /// </summary>
         public void ReceivePackets(int count, HandlePacket callback)
         {
@@ -172,9 +173,14 @@ namespace PcapDotNet.Core
             breakRequested = false;
         }
 
+        [DllImport("wpcap")]
+        private static extern void pcap_breakloop(PcapHandle handle);
+
+        /// <summary>libpcap wakes a read blocked in pcap_next_ex, which no read timeout does on Linux.</summary>
         public void Break()
         {
             breakRequested = true;
+            pcap_breakloop(device.Handle);
         }
 
         public void SendPacket(Packet packet)

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using MK500IODevices;
 using PcapDotNet.Core;
@@ -23,6 +25,23 @@ namespace MK500.Tests
         PcapHandler handler;
         BlockingCollection<string> found = new BlockingCollection<string>();
         BlockingCollection<string> answers = new BlockingCollection<string>();
+        KeepingScheduler listeners = new KeepingScheduler();
+
+        /// <summary>Runs tasks on the thread pool and keeps them, so a test can wait for the receive loops.</summary>
+        class KeepingScheduler : TaskScheduler
+        {
+            public ConcurrentQueue<Task> Tasks = new ConcurrentQueue<Task>();
+
+            protected override void QueueTask(Task task)
+            {
+                Tasks.Enqueue(task);
+                ThreadPool.QueueUserWorkItem(t => TryExecuteTask((Task)t), task);
+            }
+
+            protected override bool TryExecuteTaskInline(Task task, bool taskWasPreviouslyQueued) { return false; }
+
+            protected override IEnumerable<Task> GetScheduledTasks() { return Tasks; }
+        }
 
         public DiscoveryTests()
         {
@@ -43,15 +62,21 @@ namespace MK500.Tests
             return item.GetType().GetProperty(name).GetValue(item);
         }
 
+        /// <summary>The listener's own task runs on listeners, as StartNew takes the current scheduler.</summary>
+        void Start(Action start)
+        {
+            Task.Factory.StartNew(start, CancellationToken.None, TaskCreationOptions.None, listeners).Wait();
+        }
+
         void Listen(bool lldp)
         {
             object item = combo.Items.Cast<object>().First(i => (string)Property(i, "Text") == pcIp);
             Assert.True(handler.initPacketDevice((int)Property(item, "Value"), pcIp));
-            handler.startACPListener();
-            handler.startUDPListener();
+            Start(handler.startACPListener);
+            Start(handler.startUDPListener);
             Thread.Sleep(300);    // ACP listens before the first LLDP frame's handshake is answered
             if (lldp)
-                handler.startLLDPListener();
+                Start(handler.startLLDPListener);
         }
 
         string[] Take(BlockingCollection<string> events, int count, int ms = 10000)
@@ -111,10 +136,16 @@ namespace MK500.Tests
             handler.sendEncryptedMessage(cpu, "get ntp");
             Assert.Equal(new[] { cpu503 }, Take(answers, 1));
             Assert.Equal("get ntp", cpu.responseCode);
+            for (int i = 0; i < 20; i++)    // a collection breaks SharpPcap's wait, so the loops sit in pcap_next_ex
+            {
+                GC.Collect();
+                Thread.Sleep(50);
+            }
 
             handler.stopLLDPListener();
             handler.stopACPListener();
             handler.stopUDPListener();
+            Assert.True(Task.WaitAll(listeners.Tasks.ToArray(), 3000), "a receive loop still waits for a packet");
             handler.sendEncryptedMessage(cpu, "get exts");
             handler.sendBroadcastMessage(new MacAddress("FF:FF:FF:FF:FF:FF"), cpu501Ip, true);
             Assert.Equal(new string[] { null, null }, Take(answers, 1, 2000).Concat(Take(found, 1, 1)));
