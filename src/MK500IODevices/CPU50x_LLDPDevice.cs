@@ -548,7 +548,7 @@ namespace MK500IODevices
             if (ProductCode != CPU503)      //other products
             {
                 string ethalias;
-                if (!EthNames[ProductCode].TryGetValue(eth_name, out ethalias))     //if key not exist
+                if (!EthNames.ContainsKey(ProductCode) || !EthNames[ProductCode].TryGetValue(eth_name, out ethalias))     //if product or key not exist
                 {
                     return eth_name;
                 }

@@ -13,7 +13,7 @@ namespace MK500IODevices
         public bool isIpAcceptible(string ip_text, out uint ip_value)
         {
             IPAddress ip = null;
-            if (IPAddress.TryParse(ip_text, out ip))
+            if (IPAddress.TryParse(ip_text, out ip) && ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
             {
                 ip_value = convertIptoULong(ip_text);
                 byte[] bytes = ip.GetAddressBytes();
@@ -109,11 +109,12 @@ namespace MK500IODevices
                 if (_logLevel >= lev)
                 {
                     // The file is reopened per call and named by the current day, so entries after
-                    // midnight go to a new file.
-                    using(w = File.AppendText(m_exePath + "\\" + DateTime.Now.ToString("yyyy_MM_dd") + "_log.txt"))
-                    {
-                        Log(logMessage, w);
-                    }
+                    // midnight go to a new file; the listener threads write one at a time.
+                    lock (this)
+                        using(w = File.AppendText(m_exePath + "\\" + DateTime.Now.ToString("yyyy_MM_dd") + "_log.txt"))
+                        {
+                            Log(logMessage, w);
+                        }
                 }
             }
             catch (Exception ex)

@@ -36,6 +36,8 @@ namespace MK500IODevices
         private Control parent;
         private LogWriter logger;
         private IList<LivePacketDevice> allDevices;
+        // Filled and read by the LLDP, ACP and UDP listener threads and the caller; every use
+        // locks it.
         private Dictionary<string, CPU50x_LLDPDevice> lldpDevices;
 
         private PacketDevice packetDevice;
@@ -163,7 +165,8 @@ namespace MK500IODevices
         {
             try
             {
-                return lldpDevices[key];
+                lock (lldpDevices)
+                    return lldpDevices[key];
             }
             catch(KeyNotFoundException)
             {
@@ -174,9 +177,11 @@ namespace MK500IODevices
         {
             if (lldpCommunicator != null && lldpCommunicatorStarts == false)
             {
-                lldpDevices.Clear();
-                // The flag is set only inside the task, so two quick calls can both pass this
-                // check and start two loops.
+                lock (lldpDevices)
+                    lldpDevices.Clear();
+                // Set before the task starts, so a second call cannot start a second loop and a
+                // stop right after this call ends the loop.
+                lldpCommunicatorStarts = true;
                 Task.Factory.StartNew(() => startLLDPListenerSync());
             }
             else
@@ -191,7 +196,6 @@ namespace MK500IODevices
                 lldpCommunicator.SetFilter(filter);
             }
             logger.LogWrite(LogWriter.logLevel.Debug, "+++ startLLDPListener() +++");
-            lldpCommunicatorStarts = true;
 
             // Retrieve the packets
             lldpCommunicator.ReceivePackets(0, LLDPPacketHandler);
@@ -220,7 +224,8 @@ namespace MK500IODevices
             {
                 try
                 {
-                    lldpDevices.Add(lldpDevice.tableKey, lldpDevice);
+                    lock (lldpDevices)
+                        lldpDevices.Add(lldpDevice.tableKey, lldpDevice);
                     sendEncryptedMessage(lldpDevice, ISAGRAF_WRKB_ACP);
                 }
                 catch (ArgumentException)
@@ -236,6 +241,7 @@ namespace MK500IODevices
         {
             if (acpCommunicator != null && acpCommunicatorStarts == false)
             {
+                acpCommunicatorStarts = true;
                 Task.Factory.StartNew(() => startACPListenerSync());
             }
             else
@@ -250,7 +256,6 @@ namespace MK500IODevices
                 acpCommunicator.SetFilter(filter);
             }
             logger.LogWrite(LogWriter.logLevel.Debug, "+++ startACPListener() +++");
-            acpCommunicatorStarts = true;
             // Retrieve the packets
             acpCommunicator.ReceivePackets(0, ACPPacketHandler);
         }
@@ -333,6 +338,7 @@ namespace MK500IODevices
         {
             if (udpCommunicator != null && udpCommunicatorStarts == false)
             {
+                udpCommunicatorStarts = true;
                 Task.Factory.StartNew(() => startUDPListenerSync());
             }
             else
@@ -347,7 +353,6 @@ namespace MK500IODevices
                 udpCommunicator.SetFilter(filter);
             }
             logger.LogWrite(LogWriter.logLevel.Debug, "+++ startUDPListener() +++");
-            udpCommunicatorStarts = true;
 
             // Retrieve the packets
             udpCommunicator.ReceivePackets(0, UDPPacketHandler);
@@ -367,11 +372,13 @@ namespace MK500IODevices
 
         private void sendUDPMessage(string dest_ip, byte[] data)
         {
-            Socket skt = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-            IPEndPoint end = new IPEndPoint(IPAddress.Parse(dest_ip), 6670);
-            // A new socket per send, never closed; sends go to port 6670, the same port the UDP
-            // capture filter watches.
-            skt.SendTo(data, end);
+            using (Socket skt = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+            {
+                IPEndPoint end = new IPEndPoint(IPAddress.Parse(dest_ip), 6670);
+                // A new socket per send, closed after it; sends go to port 6670, the same port the
+                // UDP capture filter watches.
+                skt.SendTo(data, end);
+            }
         }
 
 		private void UDPPacketHandler(Packet packet)
@@ -504,7 +511,8 @@ namespace MK500IODevices
                 { 
                     try
                     {
-                        lldpDevices.Add(dev.tableKey, dev);
+                        lock (lldpDevices)
+                            lldpDevices.Add(dev.tableKey, dev);
                         sendEncryptedMessage(dev, ISAGRAF_WRKB_ACP);
                     }
                     catch (ArgumentException)
@@ -517,7 +525,10 @@ namespace MK500IODevices
 				// are never matched.
 				string keyToSearch = sourceMAC.ToString()+sourceIP.ToString();
 				CPU50x_LLDPDevice dev;
-				if (lldpDevices.TryGetValue(keyToSearch, out dev))
+				bool known;
+				lock (lldpDevices)
+					known = lldpDevices.TryGetValue(keyToSearch, out dev);
+				if (known)
                 {
                     byte[] decryptedData = dev.blowfishCrypter.Decrypt_CBC(data);
                     string decryptedAnswer = Encoding.ASCII.GetString(decryptedData).Replace("\0", string.Empty);

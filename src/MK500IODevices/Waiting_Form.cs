@@ -43,6 +43,7 @@ namespace MK500IODevices
                 timer1.Enabled = false;
                 waitingProgressBar.Value = 0;
                 barProgress = 0;
+                counter = 0;
             }
         }
     }

@@ -62,11 +62,12 @@ namespace fallover
                 CheckIPAndCloseForm();
             }    
             // Clipboard keys are forwarded by hand; the cast assumes the sender is the
-            // MaskedTextBox.
+            // MaskedTextBox. The box's own paste is suppressed so the text goes in once.
             if ((e.KeyData == (Keys.Control | Keys.V)) ||
             (e.KeyData == (Keys.Shift | Keys.Insert)))
             {
                 ((MaskedTextBox)sender).Paste();
+                e.SuppressKeyPress = true;
             }
             if ((e.KeyData == (Keys.Control | Keys.C)) ||
                 (e.KeyData == (Keys.Control | Keys.Insert)))

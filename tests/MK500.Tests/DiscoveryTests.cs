@@ -2,12 +2,15 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using MK500IODevices;
 using PcapDotNet.Core;
 using PcapDotNet.Packets.Ethernet;
+using PcapDotNet.Packets.IpV4;
 using Xunit;
 
 namespace MK500.Tests
@@ -125,6 +128,26 @@ namespace MK500.Tests
             Assert.Equal(new[] { cpu501, null }, Take(answers, 2, 2000));
             Assert.Equal("set specials", cpu.responseCode);
             Assert.Equal(new[] { "ok" }, cpu.responseArgs);
+        }
+
+        [Fact]
+        public void CpusAnsweringOnSeveralListenersAtOnceAreAllKept()
+        {
+            MethodInfo payloadHandler = typeof(PcapHandler).GetMethod("PayloadHandler", BindingFlags.NonPublic | BindingFlags.Instance);
+            byte[] answer = new byte[PcapHandler.payloadSize];
+            Encoding.ASCII.GetBytes(Frames.PlainAnswer(CPU50x_LLDPDevice.CPU503, Frames.Sign(CPU50x_LLDPDevice.CPU503))).CopyTo(answer, 0);
+            string[] macs = Enumerable.Range(0, 3000).Select(i => string.Format("02:00:00:{0:X2}:{1:X2}:03", i >> 8, i & 255)).ToArray();
+            PcapHandler fresh = new PcapHandler(new Form());
+            Barrier together = new Barrier(3);
+            // Each task stands for a listener thread handing CPUs' plain answers on; many CPUs make
+            // the threads meet inside the table.
+            Task.WaitAll(Enumerable.Range(0, 3).Select(listener => Task.Run(() =>
+            {
+                together.SignalAndWait();
+                for (int i = listener; i < macs.Length; i += 3)
+                    payloadHandler.Invoke(fresh, new object[] { answer, new MacAddress(macs[i]), new IpV4Address(pcIp), true });
+            })).ToArray());
+            Assert.All(macs, mac => Assert.NotNull(fresh.getCPU(mac + pcIp)));
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using fallover;
 using MK500IODevices;
 using Xunit;
@@ -45,11 +46,15 @@ namespace MK500.Tests
         public void LogLineLandsBesideAssembly()
         {
             string marker = Guid.NewGuid().ToString();
-            LogWriter.SingletonPoint.LogWrite(LogWriter.logLevel.Debug, marker);
+            LogWriter logger = LogWriter.SingletonPoint;
+            // The listener threads log at the same time; each line must land.
+            Parallel.For(0, 50, i => logger.LogWrite(LogWriter.logLevel.Debug, marker + " " + i));
 
             string file = Path.Combine(Path.GetDirectoryName(typeof(LogWriter).Assembly.Location),
                                        DateTime.Now.ToString("yyyy_MM_dd") + "_log.txt");
-            Assert.Matches(@"\|  \d{4}-\d\d-\d\d \d\d:\d\d:\d\d\.\d{3}  \|: " + marker, File.ReadAllText(file));
+            string text = File.ReadAllText(file);
+            for (int i = 0; i < 50; i++)
+                Assert.Matches(@"(?m)\|  \d{4}-\d\d-\d\d \d\d:\d\d:\d\d\.\d{3}  \|: " + marker + " " + i + "\r?$", text);
         }
 
         [Fact]
