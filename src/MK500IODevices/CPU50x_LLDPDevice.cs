@@ -274,8 +274,7 @@ namespace MK500IODevices
             useUdp = udp;
             initCPUParameters();
 
-            List<string> dataArray = new List<string>();
-            dataArray = message.Split(';').ToList();
+            List<string> dataArray = message.Split(';').ToList();
             dataArray.RemoveAt(0);
 
             if (dataArray.Count >= idPlainDataCount)
@@ -524,11 +523,11 @@ namespace MK500IODevices
         }
         public bool isDeviceSupportsOpcUa()
         {
-            return isDeviceCPU503() == true ? true : false;
+            return isDeviceCPU503();
         }
         public void setExtsProductCode(int slot, string productCode)
         {
-            if (slot >= 1 && slot <= 4)
+            if (slot >= 1 && slot <= CPU503_maxExts)
             {
                 ExtsPresents[slot] = productCode;
                 if (productCode == MK546)
