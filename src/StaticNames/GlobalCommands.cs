@@ -70,9 +70,9 @@ namespace StaticNames
         /// The get, route and set route forms follow the same rule.
         /// </summary>
         public const string CMD_SET_ETH = "set eth_";
-        public const string СMD_GET_ETH = "get eth_";
+        public const string CMD_GET_ETH = "get eth_";
         public const string CMD_SET_ROUTE = "set route_";
-        public const string СMD_GET_ROUTE = "get route_";
+        public const string CMD_GET_ROUTE = "get route_";
         public const string CMD_GET_NTP = "get ntp";
         public const string CMD_SET_NTP = "set ntp";
         public const string CMD_STOP_NTP = "stop ntp";
