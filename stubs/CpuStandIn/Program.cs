@@ -1,6 +1,6 @@
 // Stand-in for an MK500 CPU, a device that is not rebuilt here: it sends LLDP, answers the plain
 // and the encrypted greeting and answers every other command with the command and "ok", over ACP
-// (raw IP protocol 255) and UDP port 6670, as shared/JOBS.md says the code expects of the device.
+// (raw IP protocol 255) and UDP port 6670, as src/ expects of the device.
 // Arguments are key=value: iface, name, product, serial, vendor, revision, failover, powerlink,
 // partition, resource, lldp (0 sends none).
 using System;

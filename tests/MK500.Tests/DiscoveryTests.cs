@@ -15,7 +15,7 @@ using Xunit;
 
 namespace MK500.Tests
 {
-    /// <summary>Jobs 1-5 against the stand-in CPUs of stubs/cpu-network.sh, through PcapHandler.</summary>
+    /// <summary>PcapHandler against the stand-in CPUs of stubs/cpu-network.sh: adapters, discovery, commands, stop.</summary>
     public class DiscoveryTests : IDisposable
     {
         const string pcIp = "169.254.10.1";
